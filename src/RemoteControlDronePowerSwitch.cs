@@ -1,0 +1,31 @@
+using FistVR;
+using UnityEngine;
+
+public class RemoteControlDronePowerSwitch : FVRInteractiveObject
+{
+    public Transform SwitchPiece;
+    public Vector3 Eulers_Off;
+    public Vector3 Eulers_On;
+    public AudioEvent AudEven_Switch;
+    public RemoteControlDrone Drone;
+
+    private bool _isOn;
+    /// <summary>
+    /// Every simple interaction flips the switch and turns the drone on or off to match.
+    /// </summary>
+    public override void SimpleInteraction(FVRViveHand hand)
+    {
+        base.SimpleInteraction(hand);
+        ToggleSwitch();
+    }
+
+    private void ToggleSwitch()
+    {
+        _isOn = !_isOn;
+        SM.PlayCoreSound(FVRPooledAudioType.UIChirp, AudEven_Switch, transform.position);
+        SwitchPiece.localEulerAngles = _isOn ? Eulers_On : Eulers_Off;
+        // Switch position and drone state can disagree if TurnOn refuses, such as when the drone
+        // is Broken.
+        Drone.TurnOn(_isOn);
+    }
+}
