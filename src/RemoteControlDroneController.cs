@@ -28,9 +28,8 @@ public class RemoteControlDroneController : FVRPhysicalObject
 
     public bool SetConnectedDrone(RemoteControlDrone drone)
     {
-        // Refuses to disconnect while a drone is connected, so a drone turning itself off doesn't
-        // clear the link.
-        if (_connectedDrone && !drone) return false;
+        // Refuses a second drone while one is connected; null lets the connected drone go.
+        if (_connectedDrone && drone) return false;
         _connectedDrone = drone;
         if (_connectedDrone)
         {
