@@ -157,8 +157,7 @@ namespace UnityEngine
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object =>
-            Engine.objects.Where(o => o && o.activeSelf).SelectMany(o => o.components.OfType<T>())
-                .Where(c => c && (c as Component).enabled).ToArray();
+            Engine.objects.Where(o => o && o.activeSelf).SelectMany(o => o.components.Where(c => c && c.enabled).OfType<T>()).ToArray();
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
     }
