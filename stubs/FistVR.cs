@@ -90,8 +90,8 @@ namespace FistVR
             foreach (FVRViveHand hand in Hands) UpdateMovementWithHand(hand);
         }
 
-        // Walks the player at up to 2 m/s by the hand's stick, or its touchpad where the controller has none; not inlined, so a
-        // patch holds for every caller.
+        // Walks the player at up to 2 m/s by the hand's stick, or its touchpad where the controller has
+        // none; not inlined, so a patch holds for every caller.
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void UpdateMovementWithHand(FVRViveHand hand)
         {
