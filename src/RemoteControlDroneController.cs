@@ -89,8 +89,10 @@ public class RemoteControlDroneController : FVRPhysicalObject
     public override void EndInteraction(FVRViveHand hand)
     {
         base.EndInteraction(hand);
-        // If the other hand still holds the alternate grip, it takes over the main grip by proxy.
+        // If the other hand still holds the alternate grip, it takes over the main grip by proxy;
+        // else a proxy hold that is let go ends, with no hand to hand back.
         if(AltGrip.IsHeld) AltGrip.BeginProxyGrab(hand.OtherHand);
+        else if(AltGrip.IsProxyGrabbing) AltGrip.EndProxyGrab(null);
     }
 
     public override void UpdateInteraction(FVRViveHand hand)

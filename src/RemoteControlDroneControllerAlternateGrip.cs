@@ -70,11 +70,12 @@ public class RemoteControlDroneControllerAlternateGrip : FVRInteractiveObject
 
     public void EndProxyGrab(FVRViveHand hand)
     {
-        // Restores the pose point saved in Awake before the hand is handed back to this grip.
+        // Restores the pose point saved in Awake before the hand, if any, is handed back to this
+        // grip.
         Controller.PoseOverride.localPosition = _origPoseOverridePos;
         Controller.PoseOverride.localRotation = _origPoseOverrideRot;
         Controller.ForceBreakInteraction();
-        hand.ForceSetInteractable(this);
+        if (hand) hand.ForceSetInteractable(this);
         IsProxyGrabbing = false;
     }
 }

@@ -11,7 +11,8 @@ public class RemoteControlDronePowerSwitch : FVRInteractiveObject
 
     private bool _isOn;
     /// <summary>
-    /// Every simple interaction flips the switch and turns the drone on or off to match.
+    /// Every simple interaction flips the switch, or leaves it on while the drone is off and not
+    /// Broken, and turns the drone on or off to match.
     /// </summary>
     public override void SimpleInteraction(FVRViveHand hand)
     {
@@ -21,7 +22,9 @@ public class RemoteControlDronePowerSwitch : FVRInteractiveObject
 
     private void ToggleSwitch()
     {
-        _isOn = !_isOn;
+        // A drone switched off elsewhere, such as by the quickbelt, counts as off, so one press
+        // turns it on again.
+        _isOn = !_isOn || !Drone.On && !Drone.Broken;
         SM.PlayCoreSound(FVRPooledAudioType.UIChirp, AudEven_Switch, transform.position);
         SwitchPiece.localEulerAngles = _isOn ? Eulers_On : Eulers_Off;
         // Switch position and drone state can disagree if TurnOn refuses, such as when the drone

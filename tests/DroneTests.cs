@@ -280,5 +280,11 @@ public class DroneTests
         Assert.Same(s.Controller, s.Left.CurrentInteractable);
         Assert.Equal(Vector3.zero, s.AltGrip.CirclePad.localPosition);
         Assert.Contains("L (X 0, Y 0)", Screen(s));
+
+        // A proxy hold let go ends there: a later main grab leaves the other hand empty.
+        s.Left.ForceSetInteractable(null);
+        s.Right.ForceSetInteractable(s.Controller);
+        Assert.Null(s.Left.CurrentInteractable);
+        Assert.Equal(Vector3.zero, s.Controller.PoseOverride.position);
     }
 }
