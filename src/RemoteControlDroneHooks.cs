@@ -37,7 +37,6 @@ public static class RemoteControlDroneHooks
         {
             hand.Input.Secondary2AxisInputAxes = Vector2.zero;
             
-            hand.Input.Secondary2AxisInputAxes = Vector2.zero;
             hand.Input.Secondary2AxisInputDown = false;
             hand.Input.Secondary2AxisInputPressed = false;
             hand.Input.Secondary2AxisInputUp = false;
