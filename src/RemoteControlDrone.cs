@@ -103,8 +103,8 @@ public class RemoteControlDrone : MonoBehaviour, IFVRDamageable
 
     public void StopDrone()
     {
-        foreach (var x in Rotors)
-            x.Active = false;
+        foreach (var rotor in Rotors)
+            rotor.Active = false;
         Active = false;
         StartCoroutine(StopAudio());
         // Zero drag lets the stopped drone fall and tumble freely.
@@ -116,8 +116,8 @@ public class RemoteControlDrone : MonoBehaviour, IFVRDamageable
     {
         // Damaged rotors stay stopped; at most one can be missing.
         if (!On || NumRotorsDamaged > 1) return;
-        foreach (var x in Rotors)
-            x.Active = !x.Damaged;
+        foreach (var rotor in Rotors)
+            rotor.Active = !rotor.Damaged;
         Active = true;
         _rb.drag = 4;
         _rb.angularDrag = 3;
@@ -147,8 +147,8 @@ public class RemoteControlDrone : MonoBehaviour, IFVRDamageable
             _donor.CompleteNow();
         RemoteMissileLauncher launcher = _donor.Result.GetComponent<RemoteMissileLauncher>();
         RemoteMissile payload = launcher.MissilePrefab.GetComponent<RemoteMissile>();
-        foreach (var x in payload.SpawnOnExplode)
-            Instantiate(x, transform.position, Quaternion.identity);
+        foreach (var effect in payload.SpawnOnExplode)
+            Instantiate(effect, transform.position, Quaternion.identity);
     }
 
     public void TurnOn(bool on)
