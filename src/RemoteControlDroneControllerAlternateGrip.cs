@@ -54,7 +54,7 @@ public class RemoteControlDroneControllerAlternateGrip : FVRInteractiveObject
         base.EndInteraction(hand);
         CirclePad.localPosition = Vector3.zero;
         // Releasing the grip stops lateral input, so the drone doesn't keep drifting.
-        Controller.SetLAxes(Vector3.zero);
+        Controller.SetLAxes(Vector2.zero);
     }
 
     public void BeginProxyGrab(FVRViveHand hand)

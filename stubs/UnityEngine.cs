@@ -12,7 +12,6 @@ namespace UnityEngine
     public record struct Vector2(float x, float y)
     {
         public static Vector2 zero => default;
-        public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
     }
 
     public record struct Vector3(float x, float y, float z)
